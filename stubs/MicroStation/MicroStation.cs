@@ -124,6 +124,8 @@ namespace MicroStation
 		/// </summary>
 		static Dictionary<string, MethodInfo> handlers = new Dictionary<string, MethodInfo>();
 
+		#region Methods
+
 		public static void LoadAddIn(string path)
 		{
 			Assembly assembly = Assembly.LoadFrom(path);
@@ -163,5 +165,7 @@ namespace MicroStation
 			while ((line = Console.ReadLine()) != null)
 				RunKeyin(line);
 		}
+
+		#endregion
 	}
 }

@@ -31,6 +31,8 @@ namespace LinkageCRUDDemo.Tests
 		/// </summary>
 		static string Place() => Run("place element").Substring(8);
 
+		#region Tests
+
 		[Fact]
 		public void CreateGivesTheFirstSelectedElementTheLinkage()
 		{
@@ -57,5 +59,7 @@ namespace LinkageCRUDDemo.Tests
 			string element = Place();
 			Assert.Equal(Created, Run("select", "create", "read", "select " + element, "read", "create", "copy", "read"));
 		}
+
+		#endregion
 	}
 }
