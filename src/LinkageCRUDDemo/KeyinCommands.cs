@@ -71,8 +71,7 @@ namespace LinkageCRUDDemo
 					return null;
 				else
 				{
-					Element firstEle = eleAgenda.GetEntry((uint)0);
-					return firstEle;
+					return eleAgenda.GetEntry(0);
 				}
 			}
 		}
